@@ -76,7 +76,7 @@ namespace ZenraTra.Forms
 
         public ListView View
         {
-            get { return Limiter.View; }
+            get { return ((ListViewLimiter)Limiter).View; }
         }
 
         public override string Value
