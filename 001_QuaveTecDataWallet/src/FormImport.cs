@@ -6,7 +6,6 @@ namespace QuaveTec.DataWallet {
 	using System.Windows.Forms;
 	using System.Runtime.InteropServices;
 	using System.IO;
-	using QuaveTec.Dbx;
 	using Excel = Microsoft.Office.Interop.Excel;
 
 	public class FormImport : System.Windows.Forms.Form {

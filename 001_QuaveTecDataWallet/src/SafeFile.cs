@@ -280,6 +280,7 @@ namespace QuaveTec.DataWallet
 				sfl.sVerifyString = SafeFileVerifyString;
 			}
 			sfl.EncryptionType = eEncType;
+			sfl.Dirty = false;
 			sfl.bLoaded = true;
 			return sfl;
 		}

@@ -87,7 +87,7 @@ namespace QuaveTec.DataWallet {
 
 		public object Clone() {
 #pragma warning disable 219
-			Safe safe = setParent.Parent;
+			SafeFile safe = setParent.Parent;
 #pragma warning restore 219
 
 			SafeRow sr = new SafeRow();
