@@ -125,6 +125,7 @@ namespace ZenraTra.General
             internal void Run(object sender, DoWorkEventArgs e)
             {
                 Run();
+                e.Cancel = State == EState.Canceled;
             }
             internal bool Run()
             {
@@ -207,9 +208,14 @@ namespace ZenraTra.General
                     procStartInfo.RedirectStandardError = UseNoWindow;
 
                     proc = Process.Start(procStartInfo);
-                    // Throws if the process has already exited; the catch below then reports it as
-                    // a failure.
-                    proc.PriorityClass = ProcessPriorityClass.BelowNormal;
+                    // Throws if the process has already exited, which is no failure of the run.
+                    try
+                    {
+                        proc.PriorityClass = ProcessPriorityClass.BelowNormal;
+                    }
+                    catch
+                    {
+                    }
 
                     IAsyncResult asyncStdOut = null;
                     IAsyncResult asyncStdErr = null;
@@ -244,9 +250,16 @@ namespace ZenraTra.General
                             if (CancellationPending)
                             {
                                 State = EState.Canceled;
-                                // Close releases only this handle; it does not end the child
-                                // process. The ExitCode read after that throws, which leaves the
-                                // exit code at -1 and sets a message.
+                                // The child is ended, then its handle released. The ExitCode read
+                                // after that throws, which leaves the exit code at -1 and sets a
+                                // message.
+                                try
+                                {
+                                    proc.Kill();
+                                }
+                                catch
+                                {
+                                }
                                 proc.Close();
                                 break;
                             }
@@ -291,10 +304,9 @@ namespace ZenraTra.General
                 bool bAlive = false;
                 try
                 {
-                    // GetProcessById throws once no process has this ID. A reused ID can make an
-                    // exited process look alive.
-                    Process.GetProcessById(proc.Id);
-                    bAlive = true;
+                    // The process itself is asked, since its ID can outlive it; a closed handle
+                    // throws and counts as not alive.
+                    bAlive = !proc.HasExited;
                 }
                 catch
                 {

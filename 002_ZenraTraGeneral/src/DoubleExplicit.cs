@@ -167,16 +167,18 @@ namespace ZenraTra.General
             Double dValue = dpart * iwhichPart;
             Double dDelta = Math.Abs(Fraction - dValue);
             Double dHalf = dpart / 2.0;
+            // A negative fraction steps away from zero, the same as a positive one.
+            Double dSign = Fraction < 0.0 ? -1.0 : 1.0;
             // With bForce set, any remainder rounds up to the next step, like a ceiling; otherwise
             // it rounds to the nearest step, with a half going up.
             if (bForce ? (dDelta > 0.0 ) : (dDelta >= dHalf))
-                dValue += dpart;
+                dValue += dSign * dpart;
             // Rounding up can reach 1.0, so the carry moves into the integer part. The exponent is
             // not renormalised, so the integer can become 10.
-            if (dValue >= 1.0)
+            if (Math.Abs(dValue) >= 1.0)
             {
-                Integer += 1.0;
-                dValue -= 1.0;
+                Integer += dSign;
+                dValue -= dSign;
             }
             Fraction = dValue;
         }
@@ -189,10 +191,11 @@ namespace ZenraTra.General
         {
             // Is odd ?
             long lInt = (long)this.Integer;
-            // A fraction above one half rounds up. Exactly one half rounds up only for an odd
-            // integer. A negative fraction always truncates toward zero.
-            if (this.Fraction > 0.5 || (this.Fraction == 0.5 && (lInt & 1) > 0))
-                this.Integer += 1.0;
+            // A fraction above one half rounds away from zero. Exactly one half does so only for
+            // an odd integer.
+            double dFract = Math.Abs(this.Fraction);
+            if (dFract > 0.5 || (dFract == 0.5 && (lInt & 1) > 0))
+                this.Integer += Math.Sign(this.Fraction);
             this.Fraction = 0.0;
             // Renormalises after the carry. Example: integer 9 plus 1 becomes 10, which Reconvert
             // turns into mantissa 1 with the exponent increased by one.
@@ -212,10 +215,10 @@ namespace ZenraTra.General
             double dvalue = Value;
             double dintKeep = Integer; // restore after experiment
             // The integer is set to 1 during rounding so that Round sees a positive mantissa, then
-            // the real integer is put back. A carry from Round is dropped when it is restored.
+            // the real integer is put back with any carry from Round.
             Integer = 1.0;
             Round(cUnityParts, bForce);
-            Integer = dintKeep; // restore
+            Integer = dintKeep + (Integer - 1.0); // restore
             if (dvalue != Value)
                 System.Diagnostics.Trace.WriteLine(string.Format("TimeHelper.Round10: in {0}, out {1}", dvalue, Value));
         }

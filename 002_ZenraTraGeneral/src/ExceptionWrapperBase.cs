@@ -59,7 +59,9 @@ namespace ZenraTra.General
 
 		protected virtual void Start()
 		{
-			// The guard list is made fresh for each run and released in Finish.
+			// Each run starts with no exception; the guard list is made fresh for each run and
+			// released in Finish.
+			Exception = null;
 			BarrierList = (Barriers != null) ? new BarrierGuardList(Barriers) : null;
 		}
 
@@ -79,8 +81,6 @@ namespace ZenraTra.General
 		public void RunAction(Action act)
 		{
 			Start();
-			// Exception is not cleared here, so a failure from an earlier run still shows on the
-			// next one.
 			try { act(); }
 			catch (Exception e) { Exception = e; }
 			Finish();

@@ -80,11 +80,13 @@ namespace ZenraTra.General
                 {
                     var sPath = Path.GetDirectoryName(sfn);
                     var sExt = Path.GetExtension(sfn);
-                    // A name that includes a directory is resolved against the current directory
-                    // without checking that the file exists.
+                    // A name that includes a directory is resolved against the current directory,
+                    // and found only when the file exists.
                     if (!String.IsNullOrEmpty(sPath))
                     {
                         sFinalPath = Path.GetFullPath(sfn);
+                        if (!PathAndFileExist(sFinalPath))
+                            sFinalPath = null;
                     }
                     else
                     {

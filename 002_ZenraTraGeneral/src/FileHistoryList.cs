@@ -36,9 +36,11 @@ namespace ZenraTra.General
     public FileHistoryList (IEnumerable<string> ien, int cLimit = 10)
     : this (cLimit)
     {
-      this.cLimit = cLimit;
       if (ien != null) {
-        foreach (string sFileName in ien) {
+        // Add puts each name first, so the names are added from the last to keep their order.
+        List<string> lstNames = new List<string>(ien);
+        lstNames.Reverse();
+        foreach (string sFileName in lstNames) {
           Add(sFileName);
         }
       }

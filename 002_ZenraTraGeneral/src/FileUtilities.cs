@@ -214,9 +214,10 @@ namespace ZenraTra.General
 			{
 				char chSep = Path.DirectorySeparatorChar;
 				// Requiring a separator after the prefix stops "C:\data" matching "C:\database";
-				// equal lengths count the folder as its own subfolder. A base ending in a
-				// separator is not matched by this test.
-				bool bSep = (sPath.Length == sBaseFolder.Length || sPath[sBaseFolder.Length] == chSep);
+				// equal lengths count the folder as its own subfolder, and a base ending in a
+				// separator already has one.
+				bool bSep = (sPath.Length == sBaseFolder.Length || sPath[sBaseFolder.Length] == chSep
+					|| sBaseFolder[sBaseFolder.Length - 1] == chSep);
 				return bSep;
 			}
 		}
@@ -232,14 +233,15 @@ namespace ZenraTra.General
 			string sSrcScan = sOutputBase;
 			// Walks up from the source path one name at a time, stacking each name, until the base
 			// is reached; e.g. source C:\a\b\c with base C:\a stacks c then b.
-			while (!FileUtilities.IsSamePath(sPather, sSourceBase))
+			// A base ending in a separator matches the folder without it.
+			while (!FileUtilities.IsSamePath(sPather, sSourceBase) &&
+				!FileUtilities.IsSamePath(sPather + Path.DirectorySeparatorChar, sSourceBase))
 			{
 				stkPath.Push(Path.GetFileName(sPather));
 				sPather = Path.GetDirectoryName(sPather);
 				// Stops at the root or when no parent remains, so a source outside the base is
 				// rebuilt in full beneath the output base.
-				if (string.IsNullOrEmpty(sPather) ||
-					!Path.IsPathRooted(sPather))
+				if (string.IsNullOrEmpty(sPather))
 				{
 					break;
 				}

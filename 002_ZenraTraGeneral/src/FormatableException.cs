@@ -77,23 +77,19 @@ public class FormatableException : System.Exception
   }
 
   /// <summary>
-  /// Chains to the one-argument constructor, which raises the event too, so this overload reports
-  /// the exception twice.
+  /// Chains to the one-argument constructor, which raises the event.
   /// </summary>
   public FormatableException (string sMsg, params object[] args)
     : this(String.Format(sMsg, args))
   {
-    RaiseExceptionEvent();
   }
 
   /// <summary>
-  /// Chains to the (message, inner) constructor, which also raises the event, so this overload
-  /// reports twice as well.
+  /// Chains to the (message, inner) constructor, which raises the event.
   /// </summary>
   public FormatableException (System.Exception exInner, string sMsg, params object[] args)
     : this(String.Format(sMsg, args), exInner)
   {
-    RaiseExceptionEvent();
   }
 
   public string ExtractMessages ()

@@ -196,8 +196,9 @@ namespace ZenraTra.General
 
             String sFile = sas[sas.Length - 1];
 
-            // Space kept for the "..." marker, the file name and two separators.
-            int cchNeed = "...".Length + sFile.Length + 2; // included path sep
+            // Space kept for the "..." marker, the file name and the separator between them; each
+            // kept segment pays for its own separator below.
+            int cchNeed = "...".Length + sFile.Length + 1; // included path sep
             int cchLeft = cchMax - cchNeed;
 
             int i=0;

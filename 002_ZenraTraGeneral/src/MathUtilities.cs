@@ -25,24 +25,23 @@ public static class MathUtilities
   }
 
   /// <summary>
-  /// Relative comparison: true when the smaller value divided by the larger is within 1e-6 of 1 in
-  /// absolute value.
+  /// Relative comparison: true when the value of smaller magnitude divided by the larger is within
+  /// 1e-6 of 1.
   /// </summary>
   public static bool Equal (double d1, double d2)
   {
     if (d1 == d2)
       return true;
     double dsmall, dlarge;
-    if (d1 < d2) {
+    if (Math.Abs(d1) < Math.Abs(d2)) {
       dsmall = d1;
       dlarge = d2;
     } else {
       dsmall = d2;
       dlarge = d1;
     }
-    // If dlarge is zero the division is infinite or NaN and the result is false; values of
-    // opposite sign with equal magnitude also count as equal.
-    if (1.0 - Math.Abs(dsmall / dlarge) < .000001) {
+    // Values of opposite sign give a negative ratio, so they are never equal.
+    if (1.0 - dsmall / dlarge < .000001) {
       return true;
     }
     return false;
@@ -52,8 +51,8 @@ public static class MathUtilities
   {
     if (d1 == d2)
       return true;
-    double dRatio = d1 < d2 ? d1 / d2 : d2 / d1;
-    if (1.0 - Math.Abs(dRatio) < dMinDiff) {
+    double dRatio = Math.Abs(d1) < Math.Abs(d2) ? d1 / d2 : d2 / d1;
+    if (1.0 - dRatio < dMinDiff) {
       return true;
     }
     return false;
@@ -64,14 +63,14 @@ public static class MathUtilities
     if (f1 == f2)
       return true;
     float fsmall, flarge;
-    if (f1 < f2) {
+    if (Math.Abs(f1) < Math.Abs(f2)) {
       fsmall = f1;
       flarge = f2;
     } else {
       fsmall = f2;
       flarge = f1;
     }
-    if (1.0 - Math.Abs(fsmall / flarge) < .000001) {
+    if (1.0 - fsmall / flarge < .000001) {
       return true;
     }
     return false;
@@ -81,8 +80,8 @@ public static class MathUtilities
   {
     if (f1 == f2)
       return true;
-    float fRatio = f1 < f2 ? f1 / f2 : f2 / f1;
-    if (1.0f - Math.Abs(fRatio) < dMinDiff) {
+    float fRatio = Math.Abs(f1) < Math.Abs(f2) ? f1 / f2 : f2 / f1;
+    if (1.0f - fRatio < dMinDiff) {
       return true;
     }
     return false;

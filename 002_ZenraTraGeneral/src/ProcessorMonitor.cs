@@ -179,9 +179,9 @@ public class ProcessorMonitor
       bool bAdjusted = false;
 
       // The adjustment multiplies the delay: 55 at 0.3 becomes 71 on a rise or 38 on a drop,
-      // truncated to an integer.
+      // truncated to an integer; a rise adds at least 1, so a small delay still grows.
       if (bAdjusted = fCurrentUtilization > fThreshhold + fThreshholdTolerance)
-        cMsCurrent = (int)(cMsCurrent + cMsCurrent * fThreshholdAdjust);
+        cMsCurrent = Math.Max(cMsCurrent + 1, (int)(cMsCurrent + cMsCurrent * fThreshholdAdjust));
       else if (bAdjusted = fCurrentUtilization < fThreshhold - fThreshholdTolerance)
         cMsCurrent = (int)(cMsCurrent - cMsCurrent * fThreshholdAdjust);
       // The result is clamped to the bounds only when an adjustment was made.
@@ -198,9 +198,10 @@ public class ProcessorMonitor
 
   public int Reset ()
   {
-    Utilization.Reset();
-    // Primes the counter so the first Poll gets a meaningful sample.
+    // Primes the counter so the first Poll gets a meaningful sample, then drops the priming
+    // sample from the average.
     Utilization.Percentage();
+    Utilization.Reset();
     TimeLastPoll = dtVoid;
     SetCurrentMidpoint();
     Trace.WriteLine("ProcessMonitor: reset");

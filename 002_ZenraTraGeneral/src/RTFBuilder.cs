@@ -21,7 +21,7 @@ namespace ZenraTra.General
     /// <summary>
     /// Terminator for color clause.
     /// </summary>
-    private const string sRtfFgClrEnd = "} ";
+    private const string sRtfFgClrEnd = "}";
     /// <summary>
     /// The base 16-color palette selection for our rich text.
     /// </summary>
@@ -42,8 +42,8 @@ namespace ZenraTra.General
       Green,
       Magenta,
       Red,
-      Violet,
-      White
+      Violet = 12,
+      White = 8
     }
     /// <summary>
     /// These are tags showing what we have seen so far in our rich text.
@@ -222,7 +222,7 @@ namespace ZenraTra.General
       return this;
     }
     /// <summary>
-    /// Append a string with backslashes properly escaped.
+    /// Append a string with backslashes and braces properly escaped.
     /// </summary>
     /// <param name="s"></param>
     public RTFBuilder AppendEscaped(string s)
@@ -232,11 +232,14 @@ namespace ZenraTra.General
       StringBuilder sbld = new StringBuilder();
       foreach (char ch in s)
       {
-        // Only backslashes are escaped; braces and all other characters pass through as given.
+        // Backslashes and braces are escaped; all other characters pass through as given.
         switch (ch)
         {
           case '\\':
-            sbld.Append(@"\\");
+          case '{':
+          case '}':
+            sbld.Append('\\');
+            sbld.Append(ch);
             break;
           default:
             sbld.Append(ch);

@@ -245,8 +245,9 @@ public class HistoryHeap<T> : RecentHeap<T> where T : IComparable
   public virtual void FromList (List<T> lstt, int cMax = 0)
   {
     Reset(cMax);
-    foreach (T t in lstt) {
-      Add(t);
+    // Add puts each item first, so the list is added from its end to keep its order.
+    for (int i = lstt.Count - 1; i >= 0; i--) {
+      Add(lstt[i]);
     }
   }
 
@@ -259,9 +260,13 @@ public class HistoryHeap<T> : RecentHeap<T> where T : IComparable
 
     Reset(this.Maximum);
     base.Add(t);
+    // On a full heap the least recent item, last in the list, is the one left out.
+    int cLeft = this.Maximum - 1;
     foreach (T tEnum in lstObjects) {
       if (tEnum.CompareTo(t) == 0)
         continue;
+      if (cLeft-- <= 0)
+        break;
       base.Add(tEnum);
     }
   }

@@ -58,11 +58,11 @@ namespace ZenraTra.General
 		public static string FullTime(DateTime dt)
 		{
 			string s = dt.ToLongTimeString();
-			// Relies on a long time string of the form "h:mm:ss AM"; cultures without a
-			// space-separated designator get an empty string.
+			// A long time string of the form "h:mm:ss AM" gets the milliseconds before its
+			// designator; cultures without a space-separated designator get them at the end.
 			string[] rgs = s.Split(' ');  // Check for len == 2
 			if (rgs.Length < 2)
-				return "";
+				return string.Format("{0} {1}.{2:000}", dt.ToShortDateString(), s, dt.Millisecond);
 			return string.Format("{0} {1}.{2:000} {3}", dt.ToShortDateString(),
 				rgs[0], dt.Millisecond, rgs[1]);
 		}
@@ -263,9 +263,8 @@ namespace ZenraTra.General
 			string sPeriod = null, sPeriodOut = null;
 			ScaleInfo(escaleIn, false, out sPeriod);
 			ScaleInfo(escOut, false, out sPeriodOut);
-			// The "#.###" format prints nothing before the point for values under 1, so 0.5 shows
-			// as ".5".
-			string s = String.Format("{0:#.###} per {1}", dOutRate, sPeriodOut);
+			// The "0.###" format keeps the digit before the point, so 0.5 shows as "0.5".
+			string s = String.Format("{0:0.###} per {1}", dOutRate, sPeriodOut);
 			return s;
 		}
 
@@ -279,8 +278,8 @@ namespace ZenraTra.General
 			double dSpan = 0.0;
 			EScale esc = SpanInfo(ts, out dSpan);
 			string sScale = null;
-			double dScale = ScaleInfo(esc, true, out sScale);
-			sOut = String.Format("{0:#.###} {1}", dSpan, sScale);
+			double dScale = ScaleInfo(esc, Math.Round(dSpan, 3) != 1.0, out sScale);
+			sOut = String.Format("{0:0.###} {1}", dSpan, sScale);
 			return esc;
 		}
 
@@ -305,7 +304,7 @@ namespace ZenraTra.General
 			// Current ceiling of the long type is 9.2E18 (64 bits of magnitude)
 			long[] rgPowers = { 1000000000000000000L, 1000000000000000L, 1000000000000L,
 				1000000000L, 1000000L, 1000, 1 };
-			string[] rgsPowers = { "XB", "PB", "TB", "GB", "MB", "KB", "B" };
+			string[] rgsPowers = { "EB", "PB", "TB", "GB", "MB", "KB", "B" };
 			return prettySizeHelper(lSize, rgPowers, rgsPowers);
 		}
 
@@ -315,7 +314,7 @@ namespace ZenraTra.General
 			long[] rgPowers = { 1L << 60, 1L << 50, 1L << 40,
 				1L << 30, 1L << 20, 1L << 10, 1 };
 			// All metric units convey binary order of magnitude
-			string[] rgsPowers = { "XB", "PB", "TB", "GB", "MB", "KB", "B" };
+			string[] rgsPowers = { "EB", "PB", "TB", "GB", "MB", "KB", "B" };
 			return prettySizeHelper(lSize, rgPowers, rgsPowers);
 		}
 

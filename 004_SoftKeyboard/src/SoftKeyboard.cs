@@ -175,7 +175,7 @@ namespace SoftKeyboard
 
     // keyboard definition
     protected KeyDef[] aKeyDef = {
-      new KeyDef( 0,  0, new string[] {"'", "~" }, EButnSize.Small),
+      new KeyDef( 0,  0, new string[] {"`", "~" }, EButnSize.Small),
       new KeyDef( 0,  1, new string[] {"1", "!" }, EButnSize.Small),
       new KeyDef( 0,  2, new string[] {"2", "@" }, EButnSize.Small),
       new KeyDef( 0,  3, new string[] {"3", "#" }, EButnSize.Small),
@@ -211,7 +211,7 @@ namespace SoftKeyboard
       new KeyDef( 2,  8, new string[] {"k", "K" }, EButnSize.Small),
       new KeyDef( 2,  9, new string[] {"l", "L" }, EButnSize.Small),
       new KeyDef( 2, 10, new string[] {";", ":" }, EButnSize.Small),
-      new KeyDef( 2, 10, new string[] {"'", "\""}, EButnSize.Small),
+      new KeyDef( 2, 11, new string[] {"'", "\""}, EButnSize.Small),
       new KeyDef( 3,  0, new string[] {"Shift","SHIFT"}, EButnSize.Large, Keys.ShiftKey),
       new KeyDef( 3,  1, new string[] {"z", "Z" }, EButnSize.Small),
       new KeyDef( 3,  2, new string[] {"x", "X" }, EButnSize.Small),
@@ -256,6 +256,8 @@ namespace SoftKeyboard
         }
       }
       Populate();
+      // The new keys carry unshifted labels; this shows the current shift state on them.
+      HandleChange();
 
       if (bAutoResize)
       {
@@ -427,9 +429,10 @@ namespace SoftKeyboard
       kyargs.sName = kd.sName;
       Keys ky = kd.ky;
       // Character keys report their label in sTyped and leave ky as None. Other keys report only
-      // ky, so sTyped stays null. Shift never gets here.
+      // ky, so sTyped stays null. Shift never gets here. A label's "&&" shows one '&', which is
+      // what is typed.
       if (ky == Keys.None)
-        kyargs.sTyped = kd.asText[bShifted ? 1 : 0];
+        kyargs.sTyped = kd.asText[bShifted ? 1 : 0].Replace("&&", "&");
       else
         kyargs.ky = kd.ky;
       RaiseKeystrokeEvent(kyargs);

@@ -115,7 +115,7 @@ namespace ZenraTra.Forms
 			//
 			// we determine directory or file ourselves
 			//
-			fsw.IncludeSubdirectories = true;
+			fsw.IncludeSubdirectories = bIncludeSubdirectories;
 
 			//
 			// filter for bits in ntfyFilts

@@ -109,7 +109,7 @@ namespace ZenraTra.Forms
             // is clamped.
             trackBarAdj.Maximum = 200; trackBarAdj.Minimum = 1;
             // A fraction of 0.05 becomes 5 here; butnOK_Click divides by 100 to reverse it.
-            setTrackBarValueSafely(trackBarAdj, (int)(Monitor.ThreshholdAdjustment*100.0f));
+            setTrackBarValueSafely(trackBarAdj, (int)Math.Round(Monitor.ThreshholdAdjustment*100.0f));
             lblAdjMin.Text = getpct(trackBarAdj.Minimum);
             lblAdjMax.Text = getpct(trackBarAdj.Maximum);
 

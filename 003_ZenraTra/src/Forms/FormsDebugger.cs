@@ -159,6 +159,8 @@ namespace ZenraTra.Forms
 			if (!IsActive)
 				return;
 
+			// Counts every message shown, across all controls.
+			this.iMsg++;
 			StringBuilder sb = new StringBuilder();
 
 			sb.AppendFormat("{0} debug: {1}, {2} [{3}]: ", sfnPrefix,

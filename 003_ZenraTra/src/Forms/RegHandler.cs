@@ -408,9 +408,10 @@ namespace ZenraTra.Forms
 					RegistryKey rkExplorer = RegHandler.RegKeyOpenSafely(Registry.CurrentUser, ExplorerFileExtKey, true);
 
 					//
-					// wipe out all subkeys for this document type
+					// wipe out all subkeys for this document type, where Explorer has any
 					//
-					rkExplorer.DeleteSubKeyTree(sDocExt);
+					if (rkExplorer != null)
+						RegHandler.RegKeyDeleteSubTree(rkExplorer, sDocExt);
 
 					bRetVal = true;
 				}

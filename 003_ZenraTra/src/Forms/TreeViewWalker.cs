@@ -94,8 +94,8 @@ namespace ZenraTra.Forms
                 if (nw.Node != tndStart &&
                     (ckst == CheckState.Indeterminate || ckst == ckstPeek))
                 {
+                    // The walk still moves past the match below, so the next call continues.
                     tnd = nw.Node;
-                    break;
                 }
                 // see if we've visited this node before
                 TreeNode tndVisit = null;

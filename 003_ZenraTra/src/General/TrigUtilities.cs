@@ -126,7 +126,7 @@ namespace ZenraTra.General
             bool bIsEntirelyVisible = false;
 
             Rectangle rectControl = TrigUtilities.ContainerRectangle(ctl);
-            Rectangle rectParent = new Rectangle(new Point(0, 0), ctl.Parent.Size);
+            Rectangle rectParent = new Rectangle(new Point(0, 0), ctl.Parent.ClientSize);
 
             Rectangle rUnion = Union(rectParent, rectControl);
 
