@@ -25,7 +25,7 @@ namespace DataWallet.Tests
             tv.Nodes.Add(N("B"));
             NodeStack ns = new NodeStack(a);
             List<string> seen = new List<string>();
-            for (TreeNode t; (t = ns.Next(CheckState.Indeterminate, true)) != null;)
+            for (TreeNode t; seen.Count < 10 && (t = ns.Next(CheckState.Indeterminate, true)) != null;)
                 seen.Add(t.Text);
             Assert.Equal(new[] { "A1", "A1a", "A2", "B" }, seen);
 
