@@ -27,7 +27,18 @@ namespace DataWallet.Tests
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", System.IO.Path.Combine(home, "registry"));
+
+            // Under Mono, shell execution of a URL fails, so a browser is registered the way
+            // Windows keeps one, before BrowserLauncher first reads the registry: it writes the
+            // URL it is given to BrowserLog.
+            string browser = System.IO.Path.Combine(home, "browser.sh");
+            File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > " + BrowserLog + "\n");
+            Mono.Unix.Native.Syscall.chmod(browser, Mono.Unix.Native.FilePermissions.ACCESSPERMS);
+            using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(@"FirefoxHTML\shell\open\command"))
+                rk.SetValue(null, browser + " \"%1\"");
         }
+
+        internal static readonly string BrowserLog = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dwtest-home", "url.txt");
     }
 
     /// <summary>A temporary folder, removed on dispose.</summary>
