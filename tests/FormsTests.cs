@@ -110,13 +110,24 @@ namespace DataWallet.Tests
         }
 
         [Fact]
-        public void WatcherHonoursSubdirectories()
+        public void WatcherReportsNewFilesAndHonoursSubdirectories()
         {
-            string dir = Path.GetTempPath();
-            using (Watcher w = new Watcher(dir, false))
-                Assert.False(w.Sub);
-            using (Watcher w = new Watcher(dir, true))
-                Assert.True(w.Sub);
+            using (TempFolder tmp = new TempFolder())
+            {
+                using (Watcher w = new Watcher(tmp.Path, true))
+                    Assert.True(w.Sub);
+                using (Watcher w = new Watcher(tmp.Path, false))
+                {
+                    Assert.False(w.Sub);
+                    System.Threading.ManualResetEvent seen = new System.Threading.ManualResetEvent(false);
+                    string name = null;
+                    w.ChangeNotify += (s, e) => { name = e.Name; seen.Set(); };
+                    w.Enabled = true;
+                    File.WriteAllText(tmp.File("new.txt"), "x");
+                    Assert.True(seen.WaitOne(10000));
+                    Assert.Equal("new.txt", name);
+                }
+            }
         }
 
         [Fact]
