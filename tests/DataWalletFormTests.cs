@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using QuaveTec.DataWallet;
 using Xunit;
@@ -27,6 +29,38 @@ namespace DataWallet.Tests
                     return found;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Answers the modal dialogs that a menu command shows next, one action each, in turn.
+        /// </summary>
+        internal static void Answer(params Action<Form>[] answers)
+        {
+            Queue<Action<Form>> queue = new Queue<Action<Form>>(answers);
+            Form last = null;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form dlg = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dlg == null || dlg == last)
+                    return;
+                last = dlg;
+                if (queue.Count == 1)
+                    timer.Dispose();
+                queue.Dequeue()(dlg);
+            };
+            timer.Start();
+        }
+
+        internal static void Press(Form dlg, string text)
+        {
+            dlg.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
+        }
+
+        static void Type(Form dlg, string text)
+        {
+            dlg.Controls.OfType<TextBox>().First().Text = text;
+            Press(dlg, "OK");
         }
 
         static string Cell(SafeSet ss, int row, int fld)
@@ -147,20 +181,70 @@ namespace DataWallet.Tests
                 Assert.Null(we.Run());
                 Assert.Equal("mysecretword", Cell(frm.CurrentSet, 0, 2));
                 Assert.Equal("Amazonpassword", Cell(frm.CurrentSet, 1, 2));
+                we.TextSearch = "m";
+                we.IgnoreCase = false;
+                we.TextReplace = "M";
+                frm.SelectRow(0, -1);
+                Assert.Null(we.Run());
+                Assert.Equal("userMail.com", Cell(frm.CurrentSet, 0, 0));
+                Assert.Null(we.Run());
+                Assert.Equal("jsaMple", Cell(frm.CurrentSet, 0, 1));
 
                 we.TextSearch = @"(\d)\d+";
                 we.RegExp = true;
                 we.IgnoreCase = false;
                 we.TextReplace = "$1*";
                 we.Multiple = true;
+                frm.SelectRow(1, 1);
                 Assert.StartsWith("7 occurrence(s)", we.Run());
                 SafeSet cards = frm.Wallet.FindSet("Charge Cards");
                 Assert.Equal("2*", Cell(cards, 0, 2));
                 Assert.Equal("8*", Cell(cards, 1, 4));
+                Assert.Same(cards, frm.CurrentSet);
+                Assert.Equal(1, frm.CurrentRow);
 
                 we.Multiple = false;
                 we.TextSearch = "nowhere";
                 Assert.Equal("'nowhere' was not found.", we.Run());
+            }
+        }
+
+        [Fact]
+        public void SetsAreSortedFromALaterTabAndMayHaveNoFields()
+        {
+            using (TempFolder tmp = new TempFolder())
+            using (DataWalletForm frm = OpenSample(tmp))
+            {
+                frm.SelectRow(1, 0);
+                Click(frm, "New");
+                Assert.Equal(-1, ((TabControl)frm.Controls[0]).SelectedIndex);
+                Assert.True(frm.OpenWallet(tmp.File("sample.xdw"), null));
+
+                Answer(dlg => Type(dlg, "Empty"), dlg => Type(dlg, "a, ,b"));
+                Click(frm, "New Set...");
+                Assert.Equal(new[] { "a", "b" }, frm.CurrentSet.FieldNames.Cast<string>());
+                Click(frm, "Delete Field");
+                Click(frm, "Delete Field");
+                Click(frm, "Add Row");
+                Assert.Equal(0, frm.CurrentRow);
+                foreach (string command in new[] { "Edit Cell...", "Generate Password", "Run" })
+                    Click(frm, command);
+                string msg;
+                Assert.True(ExcelExport.ConvertSets(frm.Wallet, tmp.File("w.xlsx"), out msg), msg);
+            }
+        }
+
+        [Fact]
+        public void ContactsImportWithoutTheFolderTellsTheUser()
+        {
+            using (DataWalletForm frm = new DataWalletForm())
+            {
+                frm.Show();
+                string caption = null;
+                Answer(dlg => Press(dlg, "Import"), dlg => { caption = dlg.Text; dlg.Close(); });
+                Click(frm, "Import Outlook Contacts...");
+                Assert.Equal("Import Contacts", caption);
+                Assert.Empty(frm.Wallet.Sets);
             }
         }
     }

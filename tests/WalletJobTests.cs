@@ -35,11 +35,15 @@ namespace DataWallet.Tests
             using (DataWalletForm frm = Open(new SafeFileTests().CreateTestFile("w", null)))
             {
                 Assert.Equal(120, List(frm).Columns[0].Width);
+                Assert.Equal(120, frm.CurrentSet.ColumnSizes[0]);
                 List(frm).Columns[1].Width = 77;
                 Assert.Equal(77, frm.CurrentSet.ColumnSizes[1]);
                 Assert.True(frm.SaveWallet(tmp.File("w.xdw")));
                 Assert.True(frm.OpenWallet(tmp.File("w.xdw"), null));
                 Assert.Equal(77, List(frm).Columns[1].Width);
+                Assert.False(frm.Wallet.Dirty);
+                List(frm).Columns[0].Width = 90;
+                Assert.True(frm.Wallet.Dirty);
             }
         }
 

@@ -17,7 +17,9 @@ namespace QuaveTec.DataWallet {
             foreach (string s in ss.FieldNames) {
                 lstHead.Add(s);
             }
-            AddRow(lstHead, roptHead);
+            if (lstHead.Count > 0) {
+                AddRow(lstHead, roptHead);
+            }
             foreach (SafeRow sr in ss.Rows) {
                 AddRow(new List<string>(sr.FieldStrings), null);
             }

@@ -221,6 +221,8 @@ namespace QuaveTec.DataWallet {
 		private void SetWallet(SafeFile sf, bool bNamed) {
 			this.sfile = sf;
 			this.bNamed = bNamed;
+			// Mono's TabControl keeps the selected index through Clear, and fails drawing past the last page.
+			this.tabSets.SelectedIndex = -1;
 			this.tabSets.TabPages.Clear();
 			foreach (SafeSet ss in sf.Sets) {
 				AddTab(ss);
@@ -259,8 +261,10 @@ namespace QuaveTec.DataWallet {
 			lvw.Items.Clear();
 			lvw.Columns.Clear();
 			for (int i = 0; i < ss.FieldCount; i++) {
-				int cx = (int)ss.ColumnSizes[i];
-				lvw.Columns.Add((string)ss.FieldNames[i], cx > 0 ? cx : 120, HorizontalAlignment.Left);
+				if ((int)ss.ColumnSizes[i] <= 0) {
+					ss.ColumnSizes[i] = 120;
+				}
+				lvw.Columns.Add((string)ss.FieldNames[i], (int)ss.ColumnSizes[i], HorizontalAlignment.Left);
 			}
 			foreach (SafeRow sr in ss.Rows) {
 				lvw.Items.Add(new ListViewItem(Array.ConvertAll(sr.FieldStrings, s => s ?? "")));
@@ -310,7 +314,7 @@ namespace QuaveTec.DataWallet {
 
 		private string CurrentCell() {
 			int iRow = this.CurrentRow;
-			return iRow < 0 ? null : ((SafeRow)this.CurrentSet.Rows[iRow]).FieldStrings[this.CurrentField];
+			return iRow < 0 || this.CurrentSet.FieldCount == 0 ? null : ((SafeRow)this.CurrentSet.Rows[iRow]).FieldStrings[this.CurrentField];
 		}
 
 		#endregion
@@ -545,7 +549,7 @@ namespace QuaveTec.DataWallet {
 				frm.ShowDialog(this);
 				asProps = frm.ActiveProperties;
 			}
-			if (asProps == null || asProps.Length == 0) {
+			if (asProps == null) {
 				return;
 			}
 			string sMsg;
@@ -611,7 +615,7 @@ namespace QuaveTec.DataWallet {
 
 		private void menuGenPassword_Click(object sender, System.EventArgs e) {
 			int iRow = this.CurrentRow;
-			if (iRow >= 0) {
+			if (iRow >= 0 && this.CurrentSet.FieldCount > 0) {
 				SetCell(iRow, this.CurrentField, GenPassword.Password());
 			}
 		}
@@ -636,8 +640,8 @@ namespace QuaveTec.DataWallet {
 			if (sName.Length == 0) {
 				return;
 			}
-			string[] asFields = Ask("Field names, separated by commas:", "").Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries);
-			AddTab(this.sfile.AddSet(sName, Array.ConvertAll(asFields, s => s.Trim())));
+			string[] asFields = Array.ConvertAll(Ask("Field names, separated by commas:", "").Split(','), s => s.Trim());
+			AddTab(this.sfile.AddSet(sName, Array.FindAll(asFields, s => s.Length > 0)));
 			this.tabSets.SelectedIndex = this.tabSets.TabCount - 1;
 		}
 
@@ -655,7 +659,11 @@ namespace QuaveTec.DataWallet {
 			SafeSet ss = this.CurrentSet;
 			if (ss != null && YesNoQuestion(string.Format("Delete the set '{0}'?", ss.Name), "Delete Set")) {
 				this.sfile.RemoveSet(ss);
+				int iTab = this.tabSets.SelectedIndex;
 				this.tabSets.TabPages.Remove(this.tabSets.SelectedTab);
+				// Under Mono the page that takes the removed one's place is not shown until selected anew.
+				this.tabSets.SelectedIndex = -1;
+				this.tabSets.SelectedIndex = Math.Min(iTab, this.tabSets.TabCount - 1);
 			}
 		}
 
@@ -738,6 +746,7 @@ namespace QuaveTec.DataWallet {
 		private void lvw_ColumnWidthChanged(object sender, ColumnWidthChangedEventArgs e) {
 			if (this.cFiddle == 0 && this.CurrentSet != null && e.ColumnIndex < this.CurrentSet.FieldCount) {
 				this.CurrentSet.ColumnSizes[e.ColumnIndex] = this.CurrentList.Columns[e.ColumnIndex].Width;
+				this.CurrentSet.Dirty = true;
 			}
 		}
 
@@ -788,7 +797,7 @@ namespace QuaveTec.DataWallet {
 
 		private void menuCellEdit_Click(object sender, System.EventArgs e) {
 			int iRow = this.CurrentRow;
-			if (iRow < 0) {
+			if (iRow < 0 || this.CurrentSet.FieldCount == 0) {
 				return;
 			}
 			int iFld = this.CurrentField;
@@ -928,7 +937,12 @@ namespace QuaveTec.DataWallet {
 							cReplaced += c;
 						}
 					}
-					this.frm.SetWallet(this.frm.sfile, this.frm.bNamed);
+					int iRowSel = this.frm.CurrentRow;
+					foreach (TabPage tp in this.frm.tabSets.TabPages) {
+						if (lstPushed.Contains((SafeSet)tp.Tag)) {
+							this.frm.FillList(tp, tp == this.frm.tabSets.SelectedTab ? iRowSel : -1);
+						}
+					}
 					return string.Format("{0} occurrence(s) of '{1}' replaced.", cReplaced, this.TextSearch);
 				}
 
@@ -953,7 +967,7 @@ namespace QuaveTec.DataWallet {
 					}
 					this.frm.tabSets.SelectedIndex = cell[0];
 					if (this.Replace) {
-						this.frm.SetCell(cell[1], cell[2], rx.Replace(s, Replacement()));
+						this.frm.SetCell(cell[1], cell[2], rx.Replace(s, Replacement(), 1));
 					}
 					this.frm.SelectRow(cell[0], cell[1]);
 					this.frm.iFldClicked = cell[2];
