@@ -15,7 +15,8 @@ namespace DataWallet.Tests
         [Fact]
         public void KeysTypeTheirLabelsThroughShift()
         {
-            using (Form f = new Form())
+            // In the passphrase dialog's font.
+            using (Form f = new Form { Font = new System.Drawing.Font("Tahoma", 9F) })
             {
                 SoftKeyboard.SoftKeyboard kbd = new SoftKeyboard.SoftKeyboard();
                 f.Controls.Add(kbd);
@@ -29,6 +30,7 @@ namespace DataWallet.Tests
                 Key(kbd, "butn_0_7").PerformClick();
                 kbd.ButtonGap = new System.Drawing.Size(8, 8);
                 Assert.Equal("Q", Key(kbd, "butn_1_0").Text);
+                Assert.True(Drawing.DrawsText(Key(kbd, "butn_1_0")));
                 Key(kbd, "butn_1_0").PerformClick();
                 Key(kbd, "butn_4_3").PerformClick();
                 Assert.Equal(new[] { "q", "&", "Q", null }, typed);

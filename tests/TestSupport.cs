@@ -41,6 +41,26 @@ namespace DataWallet.Tests
         internal static readonly string BrowserLog = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dwtest-home", "url.txt");
     }
 
+    internal static class Drawing
+    {
+        /// <summary>
+        /// Whether a control draws any of its text: a dark pixel inside its border, as Mono leaves
+        /// the text out of a control shorter than the text's line.
+        /// </summary>
+        internal static bool DrawsText(System.Windows.Forms.Control c)
+        {
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(c.Width, c.Height))
+            {
+                c.DrawToBitmap(bmp, new System.Drawing.Rectangle(0, 0, c.Width, c.Height));
+                for (int x = 3; x < c.Width - 3; x++)
+                    for (int y = 3; y < c.Height - 3; y++)
+                        if (bmp.GetPixel(x, y).GetBrightness() < 0.3f)
+                            return true;
+                return false;
+            }
+        }
+    }
+
     /// <summary>A temporary folder, removed on dispose.</summary>
     public sealed class TempFolder : IDisposable
     {

@@ -48,6 +48,23 @@ namespace DataWallet.Tests
         }
 
         [Fact]
+        public void RowEditorShowsFieldNamesAndGivesTheEdits()
+        {
+            SafeSet ss = new SafeFileTests().CreateTestFile("w", null).FindSet("Charge Cards");
+            using (FormEditRow fe = new FormEditRow((SafeRow)ss.Rows[0]))
+            {
+                fe.Show();
+                Label name = fe.Controls.Find("pnlEdit", true)[0].Controls[0].Controls.OfType<Label>().Single();
+                Assert.Equal("Issuing Bank", name.Text);
+                Assert.True(Drawing.DrawsText(name));
+                Assert.False(fe.Dirty);
+                fe.SetFieldText(1, "Amex");
+                Assert.True(fe.Dirty);
+                Assert.Equal("Amex", fe.Result()[1]);
+            }
+        }
+
+        [Fact]
         public void CellEditorTakesPlainAndRichText()
         {
             SafeSet ss = new SafeFileTests().CreateTestFile("w", null).FindSet("Charge Cards");

@@ -94,7 +94,7 @@ namespace QuaveTec.DataWallet {
 			SafeSet ss	= srow.Parent;
 			Font fntBold = new Font( Font.FontFamily, Font.SizeInPoints, FontStyle.Bold );
 
-			int cxLabel = 12;
+			int cxLabel = TextRenderer.MeasureText( "Ag", fntBold ).Height;
 			int cxText	= 60;
 
 			// panel positioning
@@ -111,9 +111,9 @@ namespace QuaveTec.DataWallet {
 			int xLabelLeft = xLeft;
 			int xTextLeft  = xLeft;
 			int yLabelTop = cySpaceAbove;
-			// Label top 8 + label height 12 + gap 8 = 28.
+			// Label top 8 + the bold line height (14 here) + gap 8 = 30.
 			int yTextTop  = yLabelTop + cxLabel + cySpaceBelow;
-			// 28 + text height 60 + gap 8 = 96, used both as panel height and as the step to the
+			// 30 + text height 60 + gap 8 = 98, used both as panel height and as the step to the
 			// next panel.
 			int yPanelBottom = yTextTop + cxText + cySpaceBelow;
 

@@ -129,9 +129,9 @@ namespace SoftKeyboard
     private Size szButnSmall = szButnSmallInit;
     private Size szButnLarge = szButnLargeInit;
     private Size szButnGiant = szButnGiantInit;
-    private static readonly Size szButnSmallInit = new Size(35, 20);
-    private static readonly Size szButnLargeInit = new Size(55, 20);
-    private static readonly Size szButnGiantInit = new Size(350, 20);
+    private static readonly Size szButnSmallInit = new Size(35, 23);
+    private static readonly Size szButnLargeInit = new Size(55, 23);
+    private static readonly Size szButnGiantInit = new Size(350, 23);
 
 
     /// <summary>
@@ -300,7 +300,7 @@ namespace SoftKeyboard
         if (iRow < kd.iRow)
         {
           // Only the first key of a row uses iCol: it starts at iCol small-key pitches from the
-          // left corner, e.g. row 2 col 1 gives X = 1*(10+35)+10 = 55 and Y = 2*(10+20)+10 = 70.
+          // left corner, e.g. row 2 col 1 gives X = 1*(10+35)+10 = 55 and Y = 2*(10+23)+10 = 76.
           // Later keys in the row follow the previous one, so their iCol is not used.
           pt.X = (kd.iCol * (szGap.Width + szButnSmall.Width)) + ptLeft.X;
           pt.Y = (kd.iRow * (szGap.Height + szButnSmall.Height)) + ptLeft.Y;
