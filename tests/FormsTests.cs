@@ -141,6 +141,14 @@ namespace DataWallet.Tests
                 ((Button)fm.Controls.Find("butnOK", true)[0]).PerformClick();
                 Assert.Equal(0.53f, fm.Monitor.ThreshholdAdjustment);
             }
+            using (FormMonitor fm = new FormMonitor(pm))
+            {
+                fm.Show();
+                TrackBar adj = (TrackBar)fm.Controls.Find("trackBarAdj", true)[0];
+                adj.Value = adj.Minimum;
+                ((Button)fm.Controls.Find("butnOK", true)[0]).PerformClick();
+                Assert.Equal(adj.Minimum / 100f, fm.Monitor.ThreshholdAdjustment, 5);
+            }
         }
 
         [Fact]

@@ -42,6 +42,9 @@ namespace DataWallet.Tests
             d = 1.6;
             d.Round(4, false);
             Assert.Equal(1.5, (double)d, 9);
+            d = 1.25;
+            d.Round(10, false);
+            Assert.Equal(1.3, (double)d, 9);
 
             d = -2.7; d.RoundEven(); Assert.Equal(-3.0, (double)d, 9);
             d = -1.5; d.RoundEven(); Assert.Equal(-2.0, (double)d, 9);

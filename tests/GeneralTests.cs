@@ -21,6 +21,7 @@ namespace DataWallet.Tests
             string p = string.Join(S.ToString(), "C:", "aaa", "bbb", "file.txt");
             Assert.Equal(string.Join(S.ToString(), "C:", "...", "file.txt"), TextHelpers.TruncatePath(p, 15));
             Assert.Equal(p, TextHelpers.TruncatePath(p, 40));
+            Assert.Equal("..." + S + "file.txt", TextHelpers.TruncatePath(p, 12));
         }
 
         [Fact]
@@ -241,6 +242,7 @@ namespace DataWallet.Tests
             Assert.Equal(TimeHelper.EScale.Hours, TimeHelper.GetScale(TimeSpan.FromHours(2.7)));
             Assert.Equal(TimeSpan.FromHours(2), TimeHelper.SpanFloor(TimeSpan.FromHours(2.7)));
             Assert.Equal(TimeSpan.FromHours(3), TimeHelper.SpanCeiling(TimeSpan.FromHours(2.7)));
+            Assert.Equal(TimeSpan.FromMinutes(186), TimeHelper.RoundScaledSpan(TimeHelper.EScale.Hours, TimeSpan.FromHours(3.1), 10, true));
             Assert.Equal(new DateTime(2026, 1, 1, 10, 30, 0), TimeHelper.RoundTime(new DateTime(2026, 1, 1, 10, 20, 0), TimeSpan.FromMinutes(30), true));
             Assert.Equal(new DateTime(2026, 1, 2), TimeHelper.IncrDate(new DateTime(2026, 1, 1), TimeHelper.EScale.Days));
             Assert.Equal(new DateTime(2026, 1, 1), TimeHelper.Midnight(new DateTime(2026, 1, 1, 10, 0, 0)));

@@ -156,13 +156,18 @@ namespace DataWallet.Tests
         [Fact]
         public void GeneratedPasswordsFitTheRules()
         {
-            for (int i = 0; i < 50; i++)
+            string all = "";
+            for (int i = 0; i < 200; i++)
             {
                 string pw = GenPassword.Password(6, 10);
-                Assert.InRange(pw.Length, 6, 9);
+                Assert.InRange(pw.Length, 6, 10);
                 Assert.True(GenPassword.ValidPassword(pw));
                 Assert.All(pw, ch => Assert.Contains(ch, GenPassword.CharSet));
+                all += pw + " ";
             }
+            // Over 200 passwords, the longest length and the set's last character each show up.
+            Assert.Contains(all.Split(' '), pw => pw.Length == 10);
+            Assert.Contains(GenPassword.CharSet[GenPassword.CharSet.Length - 1], all);
             Assert.False(GenPassword.ValidCharSet("abcdefghijklmnopqrsa"));
             Assert.False(GenPassword.ValidCharSet("abc"));
             Assert.Throws<Exception>(() => GenPassword.CharSet = "a b");

@@ -163,8 +163,7 @@ public class GenPassword
       }
 
    /// <summary>
-   /// Random.Next excludes its upper bound, so the target length runs from ichMin to ichMax - 1.
-   /// With 6 and 10 that gives 6 to 9 characters.
+   /// The target length runs from ichMin to ichMax: with 6 and 10 that gives 6 to 10 characters.
    /// </summary>
    public static string Password(int ichMin, int ichMax)
       {
@@ -172,7 +171,7 @@ public class GenPassword
       do
          {
          sPassword = GenerateRandomWord();
-         int ichNeeded = rnd.Next(ichMin, ichMax);
+         int ichNeeded = rnd.Next(ichMin, ichMax + 1);
          // Trims or pads the random word to the chosen length, because GenerateRandomWord uses the
          // class-wide limits, not the ones passed in.
          while (sPassword.Length > ichNeeded)
@@ -202,12 +201,10 @@ public class GenPassword
    protected static string GenerateRandomWord()
       {
       string sPassword = "";
-      int ichNeeded = rnd.Next(MinChars, MaxChars);
+      int ichNeeded = rnd.Next(MinChars, MaxChars + 1);
       while (sPassword.Length < ichNeeded)
          {
-         // Next(Length - 1) never picks the last character in the set, so that character never
-         // shows up in output.
-         int i = rnd.Next(sCharSet.Length - 1);
+         int i = rnd.Next(sCharSet.Length);
          char chNext = sCharSet[i];
          sPassword += chNext;
          }
@@ -220,15 +217,13 @@ public class GenPassword
       if (sin.Length == 0)
          return sin;
 
-      // Next(Length - 1) never removes the final character. For a one-character string it removes
-      // index 0.
-      int i = rnd.Next(sin.Length - 1);
+      int i = rnd.Next(sin.Length);
       return sin.Remove(i, 1);
       }
 
    protected static string AddRandomChar(string sin)
       {
-      int i = rnd.Next(sCharSet.Length - 1);
+      int i = rnd.Next(sCharSet.Length);
       return sin + sCharSet[i];
       }
    }

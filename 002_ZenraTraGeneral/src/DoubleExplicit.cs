@@ -170,8 +170,9 @@ namespace ZenraTra.General
             // A negative fraction steps away from zero, the same as a positive one.
             Double dSign = Fraction < 0.0 ? -1.0 : 1.0;
             // With bForce set, any remainder rounds up to the next step, like a ceiling; otherwise
-            // it rounds to the nearest step, with a half going up.
-            if (bForce ? (dDelta > 0.0 ) : (dDelta >= dHalf))
+            // it rounds to the nearest step, with a half going up. Split leaves floating-point
+            // noise in the fraction, so both compare within 1e-9.
+            if (bForce ? (dDelta > 1e-9) : (dDelta >= dHalf - 1e-9))
                 dValue += dSign * dpart;
             // Rounding up can reach 1.0, so the carry moves into the integer part. The exponent is
             // not renormalised, so the integer can become 10.

@@ -221,7 +221,7 @@ namespace ZenraTra.General
             // The marker is added only when segments were dropped. The result can still be longer
             // than cchMax when the file name alone exceeds the budget. Example:
             // "C:\\aaa\\bbb\\file.txt" with cchMax 15 gives "C:\\...\\file.txt".
-            if ((i < sas.Length - 1) && ((cchLeft > 0) || (sbPath.Length > 0)))
+            if ((i < sas.Length - 1) && ((cchLeft >= 0) || (sbPath.Length > 0)))
             {
                 sbPath.Append("...");
                 sbPath.Append(cFilePathSeparator);

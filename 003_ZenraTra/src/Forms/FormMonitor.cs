@@ -104,10 +104,10 @@ namespace ZenraTra.Forms
             lblTolMin.Text = getpct(trackBarTolerance.Minimum);
             lblTolMax.Text = getpct(trackBarTolerance.Maximum);
 
-            // The adjustment is stored as a fraction but shown in percent, so 1 to 200 covers 0.01
-            // to 2.0; these bounds replace the designer's 1 to 25 and must be set before the value
-            // is clamped.
-            trackBarAdj.Maximum = 200; trackBarAdj.Minimum = 1;
+            // The adjustment is stored as a fraction but shown in percent, so 10 to 200 covers the
+            // 0.1 to 2.0 that ProcessorMonitor keeps; these bounds replace the designer's 1 to 25
+            // and must be set before the value is clamped.
+            trackBarAdj.Maximum = 200; trackBarAdj.Minimum = 10;
             // A fraction of 0.05 becomes 5 here; butnOK_Click divides by 100 to reverse it.
             setTrackBarValueSafely(trackBarAdj, (int)Math.Round(Monitor.ThreshholdAdjustment*100.0f));
             lblAdjMin.Text = getpct(trackBarAdj.Minimum);
