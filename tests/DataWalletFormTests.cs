@@ -34,7 +34,7 @@ namespace DataWallet.Tests
         /// <summary>
         /// Answers the modal dialogs that a menu command shows next, one action each, in turn.
         /// </summary>
-        internal static void Answer(params Action<Form>[] answers)
+        static void Answer(params Action<Form>[] answers)
         {
             Queue<Action<Form>> queue = new Queue<Action<Form>>(answers);
             Form last = null;
@@ -52,7 +52,7 @@ namespace DataWallet.Tests
             timer.Start();
         }
 
-        internal static void Press(Form dlg, string text)
+        static void Press(Form dlg, string text)
         {
             dlg.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
         }
@@ -210,7 +210,7 @@ namespace DataWallet.Tests
         }
 
         [Fact]
-        public void SetsAreSortedFromALaterTabAndMayHaveNoFields()
+        public void NewWalletFromALaterTabAndSetsWithNoFields()
         {
             using (TempFolder tmp = new TempFolder())
             using (DataWalletForm frm = OpenSample(tmp))
