@@ -162,6 +162,12 @@ namespace DataWallet.Tests
                     row.MenuItems.Cast<MenuItem>().First(m => m.Text == "&Run").PerformClick();
                     Assert.Equal("ran", WaitForFile(tmp.File("ran.txt")));
                 }
+                // An .exe in a named folder is found there and its path given back.
+                File.WriteAllText(tmp.File("tool.exe"), "");
+                string sExe;
+                bool bDocument;
+                Assert.True(ExecuteHelper.FindAssociatedExecutable("tool.exe", tmp.Path, out sExe, out bDocument));
+                Assert.Equal(tmp.File("tool.exe"), sExe);
             }
         }
     }

@@ -36,6 +36,7 @@ namespace DataWallet.Tests
                 Assert.Equal("8888", ((SafeRow)cards.Rows[1]).FieldStrings[4]);
                 Assert.True(back.DecryptionSuccessful);
                 Assert.False(back.Dirty);
+                Assert.Equal(type, sf.CloneFile().EncryptionType);
                 if (type != Encryptor.EType.NoneUseStraightXml)
                     Assert.Null(SafeFile.Load(path, "wrong words", type));
             }
@@ -112,6 +113,17 @@ namespace DataWallet.Tests
             Assert.Equal(3, ss.ColumnSizes.Count);
             Assert.Throws<SafeException>(() => ss.DeleteField(3));
             Assert.Throws<SafeException>(() => ss.ReorderFields(new[] { 0, 1 }));
+
+            // A rotation: the first column goes to the end.
+            ss.ReorderFields(new[] { 1, 2, 0 });
+            Assert.Equal(new object[] { "Userid", "Password", "URL Account" }, ss.FieldNames.ToArray());
+            Assert.Equal(new[] { "jsample", "mypassword", "usermail.com" }, ((SafeRow)ss.Rows[0]).FieldStrings);
+
+            // A row shorter than its set's fields keeps its values and takes the new field.
+            ss.FieldNames.Add("PIN");
+            SafeRow row = (SafeRow)ss.Rows[0];
+            row.SetField(3, "1234");
+            Assert.Equal(new[] { "jsample", "mypassword", "usermail.com", "1234" }, row.FieldStrings);
         }
 
         [Fact]

@@ -76,8 +76,9 @@ namespace QuaveTec.DataWallet
             try
             {
                 // Closing first means the sheets' COM objects are released after their workbook is
-                // gone; failures are ignored so cleanup continues.
-                this.wbk.Close(Type.Missing,Type.Missing,Type.Missing);
+                // gone; failures are ignored so cleanup continues. Changes not saved by Save are
+                // dropped without a prompt.
+                this.wbk.Close(false,Type.Missing,Type.Missing);
             }
             catch
             {

@@ -92,10 +92,11 @@ namespace QuaveTec.DataWallet {
         /// convert the selector from numbers to letters and numbers
         /// </summary>
         internal static string CellName(int iRow, int iCol) {
-            // Single letters only: column 0 is "A", 25 is "Z"; later columns give non-letter
-            // characters.
-            char c = (char)((int)'A' + iCol);
-            string s = c.ToString() + (iRow + 1).ToString();
+            // Column 0 is "A", 25 is "Z", 26 is "AA".
+            string c = "";
+            for (int i = iCol + 1; i > 0; i = (i - 1) / 26)
+                c = (char)((int)'A' + (i - 1) % 26) + c;
+            string s = c + (iRow + 1).ToString();
             return s;
         }
         /// <summary>

@@ -16,7 +16,8 @@ namespace QuaveTec.DataWallet {
             string sPath = Path.GetDirectoryName(sName);
             if (sPath != null && sPath.Length > 0) {
                 //treat this type of name as exact
-                return File.Exists(sName);
+                sExecutable = File.Exists(sName) ? sName : null;
+                return sExecutable != null;
             }
             string sExt = Path.GetExtension(sName);
             if (sExt == null || sExt.Length == 0) {
@@ -61,8 +62,9 @@ namespace QuaveTec.DataWallet {
                     bRet = FindExecutablePath(sTestFile, out sExecutable);
                 } else {
                     //try to find any association
-                    StringBuilder sb = new StringBuilder();
-                    // FindExecutable is given an empty directory rather than null.
+                    StringBuilder sb = new StringBuilder(260);
+                    // FindExecutable writes up to MAX_PATH (260) characters into sb, and is given an
+                    // empty directory rather than null.
                     if (sDirectory == null) {
                         sDirectory = "";
                     }

@@ -101,8 +101,12 @@ namespace QuaveTec.DataWallet {
 		private void SetText()  {
 			if (this.bRtf)  {
 				// RichTextBox.Rtf accepts only RTF markup and throws ArgumentException for
-				// anything else.
-				rtbxEdit.Rtf = this.sText;
+				// anything else, such as pasted plain text, which goes in as plain text.
+				try {
+					rtbxEdit.Rtf = this.sText;
+				} catch (ArgumentException) {
+					rtbxEdit.Text = this.sText;
+				}
 			}  else  {
 				rtbxEdit.Text = this.sText;
 			}

@@ -313,6 +313,7 @@ namespace QuaveTec.DataWallet
             if(cFiddle>0)return;
 
             walEnumLast.TextReplace=tbxReplace.Text;
+            HandleActivation();
         }
 
         private void ckbxReplace_CheckedChanged(object sender, System.EventArgs e)

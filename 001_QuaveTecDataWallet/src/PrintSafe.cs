@@ -216,8 +216,8 @@ public class PrintSafe : PrintDocument
       float fxAvailable = rText.Width;
       float fRows = fyAvailable / fyRow;
       // One row goes to the column header. With 900 units available and 18-unit rows, 50 rows fit,
-      // so 49 data rows are printed. Convert.ToInt32 rounds, not truncates.
-      int cRowsAvailable = Convert.ToInt32(fRows) - 1;
+      // so 49 data rows are printed. A part row is not printed.
+      int cRowsAvailable = (int)fRows - 1;
 
       // print the column names
       float fyY = rText.Top;
@@ -304,6 +304,7 @@ public class PrintSafe : PrintDocument
       x = rectfMarginBounds.Right - szfPage.Width;
       rectf = new RectangleF(x, y, szfPage.Width, szfPage.Height);
       g.DrawString(sPage, pparms.HeaderFooterFont, Brushes.Black, rectf, fmt);
+      fmt.Dispose();
 
       // return the rectangle text can use on this page. For this first cut, the header is determined
       // as the height of the set name plus 2 times the height of the footer (which is all text stuff, too).
@@ -322,6 +323,7 @@ public class PrintSafe : PrintDocument
       // The underlined header font is made for every page.
       Font fnt = new Font(pparms.PrintFont, FontStyle.Underline);
       PrintStringRow(sset, sset.FieldNames, g, rectf, fnt);
+      fnt.Dispose();
       }
 
    private void PrintStringRow(SafeSet sset, ArrayList alStrings, Graphics g, RectangleF rectf, Font fnt)
@@ -355,6 +357,7 @@ public class PrintSafe : PrintDocument
          if (x >= rectf.Right)
             break;
          }
+      fmt.Dispose();
       }
 
    private SizeF ScreenSizeToPrintSize(SizeF szfScreen)

@@ -408,6 +408,7 @@ namespace QuaveTec.DataWallet
 			sfClone.PassPhrase = PassPhrase;
 			sfClone.sFilePath = FilePath;
 			sfClone.Title = Title;
+			sfClone.EncryptionType = EncryptionType;
 			sfClone.sVerifyString = VerifyString;
 			foreach (SafeSet sset in alstSets)
 			{

@@ -47,7 +47,7 @@ namespace QuaveTec.DataWallet {
 			// Needs Parent to be set.
 			if (ifld < 0 || ifld >= setParent.FieldCount)
 				throw new SafeException("invalid safe row field update");
-			alstFields[ifld] = s;
+			Fields[ifld] = s;
 			setParent.Dirty = true;
 		}
 
@@ -68,14 +68,18 @@ namespace QuaveTec.DataWallet {
 		private void Init() {
 			if (setParent == null)
 				return;
-			// A count mismatch discards all values instead of padding, and marks the set dirty.
+			// A count mismatch keeps the values, pads with blanks or drops those past FieldCount,
+			// and marks the set dirty.
 			if (alstFields != null && alstFields.Count == setParent.FieldCount)
 				return;
 			SetDirty();
-			alstFields = new ArrayList();
-			for (int i = 0; i < setParent.FieldCount; i++) {
+			if (alstFields == null)
+				alstFields = new ArrayList();
+			for (int i = alstFields.Count; i < setParent.FieldCount; i++) {
 				alstFields.Add("");
 			}
+			if (alstFields.Count > setParent.FieldCount)
+				alstFields.RemoveRange(setParent.FieldCount, alstFields.Count - setParent.FieldCount);
 		}
 
 		public void Repair(SafeSet ssParent) {

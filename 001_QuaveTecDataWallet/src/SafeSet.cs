@@ -342,27 +342,22 @@ namespace QuaveTec.DataWallet
 				{
 					throw new SafeException("invalid attempt to reorder fields (2)");
 				}
-				// A swap happens only when the target index is below i, so each pair is exchanged
-				// once, when the loop reaches the higher index.
-				if (i > aiNewOrder[i])
+			}
+			// Position i takes the field that stood at aiNewOrder[i], in names, sizes and every row.
+			ArrayList alstNames = (ArrayList)this.alstFieldNames.Clone();
+			ArrayList alstSizes = (ArrayList)this.alstColSizes.Clone();
+			for (int i = 0; i < this.FieldCount; i++)
+			{
+				this.alstFieldNames[i] = alstNames[aiNewOrder[i]];
+				this.alstColSizes[i] = alstSizes[aiNewOrder[i]];
+			}
+			foreach(SafeRow sr in this.alstRows)
+			{
+				ArrayList alst = sr.Fields;
+				ArrayList alstOld = (ArrayList)alst.Clone();
+				for (int i = 0; i < this.FieldCount; i++)
 				{
-					// swap field names and column sizes
-					object o = this.alstFieldNames[i];
-					this.alstFieldNames[i] = alstFieldNames[aiNewOrder[i]];
-					this.alstFieldNames[aiNewOrder[i]] = o;
-
-					o = this.alstColSizes[i];
-					this.alstColSizes[i] = this.alstColSizes[aiNewOrder[i]];
-					this.alstColSizes[aiNewOrder[i]] = o;
-
-					// swap fields in rows
-					foreach(SafeRow sr in this.alstRows)
-					{
-						ArrayList alst = sr.Fields;
-						o = alst[i];
-						alst[i] = alst[aiNewOrder[i]];
-						alst[aiNewOrder[i]] = o;
-					}
+					alst[i] = alstOld[aiNewOrder[i]];
 				}
 			}
 			this.Dirty = true;
