@@ -27,6 +27,13 @@ namespace DataWallet.Tests
             CmdParser p = new CmdParser();
             Assert.False(p.Parse(new[] { "-q" }, "v", 1));
             Assert.Equal("unknown options found", p.ErrorMessage);
+            // An option the program looked up stays legitimate after LegitimateOptions.
+            Assert.True(p.OptionPresent('q'));
+            p.LegitimateOptions("v");
+            Assert.True(p.Valid(1));
+            // The same parser parses another command line afresh.
+            Assert.True(p.Parse(new[] { "in", "-q" }, "q", 1));
+            Assert.Equal("in", p.GetArgument(0));
             Assert.False(new CmdParser().Parse(new[] { "a", "b" }, "", 1));
             Assert.False(new CmdParser().Parse(new[] { "-w", "-W" }, "w", 0));
         }

@@ -87,6 +87,12 @@ namespace DataWallet.Tests
             Assert.Single(new HashSet<string>(new[] { "a", "A" }, new StringInsensitiveComparer()));
             Assert.Single(new HashSet<char>(new[] { 'q', 'Q' }, new CharInsensitiveComparer()));
             Assert.Equal(unchecked((int)0x80070002), new FileNotFoundException().HResultPublic());
+
+            // An iterator method's enumerator cannot Reset, and is still walked.
+            IEnumerable<int> Twos() { yield return 2; yield return 4; }
+            List<int> seen = new List<int>();
+            Twos().GetEnumerator().ForEach<int>(seen.Add);
+            Assert.Equal(new[] { 2, 4 }, seen);
         }
     }
 
@@ -294,6 +300,14 @@ namespace DataWallet.Tests
                 Assert.Equal(new[] { "a", "b" }, lines.OrderBy(x => x));
                 Assert.False(result[0].Cancelled);
             }
+
+            // An Outputter that throws loses that line only; the child's output is read to its end.
+            ManualResetEvent end = new ManualResetEvent(false);
+            int c = 0;
+            BatchExecutor.RunBatch("sh", "-c \"seq 1 100000\"", null, (l, err) => { if (c++ == 0) throw new IOException(); },
+                (s, e) => end.Set(), false);
+            Assert.True(end.WaitOne(20000));
+            Assert.Equal(100000, c);
         }
 
         [Fact]

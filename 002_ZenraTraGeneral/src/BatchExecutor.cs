@@ -145,8 +145,8 @@ namespace ZenraTra.General
             public delegate void AsyncOutputCaller(Process proc);
 
             /// <summary>
-            /// Reads until end of stream. Exceptions, including ones thrown by the Outputter, are
-            /// swallowed and end reading for that stream.
+            /// Reads until end of stream, so the child never blocks on a full pipe. An exception thrown
+            /// by the Outputter is swallowed for that line; one from reading ends the stream.
             /// </summary>
             private void ReadStdOutput(Process proc)
             {
@@ -159,7 +159,15 @@ namespace ZenraTra.General
                             break;
 
                         if (Outputter != null)
-                            Outputter(sLine, false);
+                        {
+                            try
+                            {
+                                Outputter(sLine, false);
+                            }
+                            catch
+                            {
+                            }
+                        }
                     }
                 }
                 catch
@@ -177,7 +185,15 @@ namespace ZenraTra.General
                             break;
 
                         if (Outputter != null)
-                            Outputter(sLine, true);
+                        {
+                            try
+                            {
+                                Outputter(sLine, true);
+                            }
+                            catch
+                            {
+                            }
+                        }
                     }
                 }
                 catch

@@ -335,15 +335,8 @@ namespace ZenraTra.General
     /// </param>
     public void LegitimateOptions(string sOptChars)
     {
-      // All flags are cleared first, so legitimacy set earlier by Option lookups is dropped; only
-      // the listed characters count afterwards.
-      foreach (CmdLineItem cli in Items.Values)
-      {
-        CmdLineOption clo = cli as CmdLineOption;
-        if (null != clo)
-          clo.bLegitimate = false;
-      }
-      // A null or empty list leaves every option illegitimate.
+      // Legitimacy set earlier by Option lookups stays; the listed characters are added to it.
+      // A null or empty list adds none.
       if (null == sOptChars || 0 == sOptChars.Length)
         return;
       foreach (char ch in sOptChars)
@@ -470,8 +463,8 @@ namespace ZenraTra.General
     {
       CmdLineOption opt;
       CmdLineArgument arg;
-      // Items is not cleared here. Entries from an earlier Parse on this instance stay, and
-      // re-adding an argument order already present makes Hashtable.Add throw.
+      // Entries from an earlier Parse on this instance are dropped.
+      Items.Clear();
       sError = null;
       cOpt = 0;
       cArg = 0;
@@ -535,8 +528,8 @@ namespace ZenraTra.General
           iOrderBase++;
         }
       }
-      // Legitimacy is reset and then set from the list; later Option calls can legitimize more
-      // before calling Valid again.
+      // Legitimacy is set from the list; later Option calls can legitimize more before calling
+      // Valid again.
       LegitimateOptions(sLegitimateOptions);
       return Valid(cArgsAllowed);
     }

@@ -62,8 +62,15 @@ namespace ZenraTra.General
         }
         public static void ForEach<T>(this IEnumerator enumable, Action<T> action)
         {
-            // Reset throws for many enumerators, including those made by iterator methods.
-            enumable.Reset();
+            // Reset throws for many enumerators, including those made by iterator methods; those
+            // are walked on from where they stand.
+            try
+            {
+                enumable.Reset();
+            }
+            catch (NotSupportedException)
+            {
+            }
             while (enumable.MoveNext())
             {
                 T obj = (T)(enumable.Current);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace ZenraTra.General
 {
@@ -24,12 +25,12 @@ namespace ZenraTra.General
     }
     int IEqualityComparer<string>.GetHashCode(string obj)
     {
-      // The hash is the length only, so all strings of one length share a bucket; null hashes to
-      // -1.
+      // The hash follows the same culture rules with case ignored, so strings that Equals finds
+      // equal hash alike; null hashes to -1.
       if (null == obj)
         return -1;
       else
-        return obj.Length;
+        return CultureInfo.CurrentCulture.CompareInfo.GetHashCode(obj, CompareOptions.IgnoreCase);
     }
     #endregion // End of IEqualityComparer<string> Members
     #region IComparer<string> Members
