@@ -54,6 +54,12 @@ namespace DataWallet.Tests
             Assert.Equal("x", lv.Items[1].SubItems[1].Text);
             Assert.False(last.Bump());
             Assert.Throws<ApplicationException>(() => new LVRowCol(lv, 2, 0).Value);
+            // A row added with its text only reads empty in the other column, and takes a value there.
+            lv.Items.Add("5");
+            LVRowCol bare = new LVRowCol(lv, 2, 1);
+            Assert.Equal("", bare.Value);
+            bare.Value = "6";
+            Assert.Equal("6", lv.Items[2].SubItems[1].Text);
             Assert.Equal(0, lv.SideScrollOffset());
         }
     }
@@ -158,6 +164,8 @@ namespace DataWallet.Tests
             using (Stream s = rh.GetResourceStream("FormImport.resources"))
                 Assert.NotNull(s);
             Assert.Null(rh.GetResourceStream("Missing.resources"));
+            // With no form open there is no default namespace, and the helper is still made.
+            Assert.Null(new ResHelper(typeof(FormImport).Assembly, ResHelper.DefaultNamespace()).GetResourceStream("Missing.resources"));
             Assert.Equal(12, BrowserHelper.ScanForStringBreak("iexplore.exe -x"));
         }
     }

@@ -82,7 +82,7 @@ namespace ZenraTra.Forms
 				//
 				// attempt to let OS Shell handle shelling off a browser
 				//
-				Process.Start(sUrl);
+				Process.Start(sUrl)?.Dispose();
 			}
 			else
 			{
@@ -113,7 +113,7 @@ namespace ZenraTra.Forms
 				//
 				sExec = sExec.Substring(0, iBreak);
 
-				Process.Start(sExec, sArgs);
+				Process.Start(sExec, sArgs)?.Dispose();
 			}
 
 			//

@@ -90,7 +90,9 @@ namespace ZenraTra.Forms
 
                 ListViewItem item = View.Items[Row];
                 // Col indexes SubItems, where subitem 0 is the item's own text and later subitems
-                // fill the other columns.
+                // fill the other columns. A column the row has no subitem for yet reads as empty.
+                if (Col >= item.SubItems.Count)
+                    return "";
                 ListViewItem.ListViewSubItem subitem = item.SubItems[Col];
                 return subitem.Text;
             }
@@ -100,6 +102,9 @@ namespace ZenraTra.Forms
                     throw new ApplicationException("LVRowCol out of bounds (set).");
 
                 ListViewItem item = View.Items[Row];
+                // Empty subitems are added up to Col, so any column's cell can be filled.
+                while (item.SubItems.Count <= Col)
+                    item.SubItems.Add("");
                 ListViewItem.ListViewSubItem subitem = item.SubItems[Col];
                 subitem.Text = value;
             }
@@ -126,8 +131,8 @@ namespace ZenraTra.Forms
 
         /// <summary>
         /// Sums the widths of the columns before iCol, then adds the scroll offset. For example,
-        /// widths 50 and 80 with iCol 2 give 130 plus the offset. With no columns, iCol clamps to
-        /// -1, the loop is skipped, and only the offset is returned.
+        /// widths 50 and 80 with iCol 2 give 130 plus the offset. iCol clamps to the column count,
+        /// so with no columns only the offset is returned.
         /// </summary>
         public static int ColumnOffset(this ListView lvw, int iCol)
         {
@@ -136,8 +141,8 @@ namespace ZenraTra.Forms
 
             int iResult = 0;
 
-            if (iCol >= lvw.Columns.Count)
-                iCol = lvw.Columns.Count - 1;
+            if (iCol > lvw.Columns.Count)
+                iCol = lvw.Columns.Count;
             else if (iCol < 0)
                 iCol = 0;
 

@@ -411,7 +411,10 @@ namespace ZenraTra.Forms
 					// wipe out all subkeys for this document type, where Explorer has any
 					//
 					if (rkExplorer != null)
+					{
 						RegHandler.RegKeyDeleteSubTree(rkExplorer, sDocExt);
+						rkExplorer.Close();
+					}
 
 					bRetVal = true;
 				}
@@ -502,6 +505,7 @@ namespace ZenraTra.Forms
 						RegistryKey rkCommand = RegHandler.RegKeyCreateSafely(Registry.ClassesRoot, liCommand);
 
 						rkCommand.SetValue(null, sCommand, RegistryValueKind.String);
+						rkCommand.Close();
 
 						bSuccess = true;
 					}

@@ -19,7 +19,7 @@ namespace ZenraTra.Forms
         {
             this.sNamespace = sNamespace;
             this.asm = asm;
-            rm = new ResourceManager(sNamespace, asm);
+            rm = new ResourceManager(sNamespace ?? "", asm);
         }
         /// <summary>
         /// GetEntryAssembly can be null when hosted from unmanaged code.
