@@ -28,7 +28,9 @@ namespace DataWallet.Tests
                 Key(kbd, "butn_1_0").PerformClick();
                 Key(kbd, "butn_3_0").PerformClick();
                 Key(kbd, "butn_0_7").PerformClick();
+                Button old = Key(kbd, "butn_1_0");
                 kbd.ButtonGap = new System.Drawing.Size(8, 8);
+                Assert.True(old.IsDisposed);
                 Assert.Equal("Q", Key(kbd, "butn_1_0").Text);
                 Assert.True(Drawing.DrawsText(Key(kbd, "butn_1_0")));
                 Key(kbd, "butn_1_0").PerformClick();

@@ -285,6 +285,10 @@ namespace SoftKeyboard
     /// </summary>
     protected void Populate()
     {
+      // The old keys are disposed, so their window handles and click handlers go with them.
+      foreach (KeyDef kd in aKeyDef)
+        if (kd.butn != null)
+          kd.butn.Dispose();
       this.Controls.Clear();
 
       // start lay-out
