@@ -124,6 +124,8 @@ namespace DataWallet.Tests
             SafeRow row = (SafeRow)ss.Rows[0];
             row.SetField(3, "1234");
             Assert.Equal(new[] { "jsample", "mypassword", "usermail.com", "1234" }, row.FieldStrings);
+            ss.FieldNames.RemoveAt(3);
+            Assert.Equal(new[] { "jsample", "mypassword", "usermail.com" }, row.FieldStrings);
         }
 
         [Fact]

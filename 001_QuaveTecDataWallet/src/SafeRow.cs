@@ -55,10 +55,10 @@ namespace QuaveTec.DataWallet {
 		[XmlIgnore]
 		public string[] FieldStrings {
 			get {
-				// Fields beyond FieldCount throw. Missing ones stay null.
+				// Read through Fields, which first sizes the row to FieldCount.
 				string[] asRet = new string[setParent.FieldCount];
 				int origin = 0;
-				foreach (string s in alstFields) {
+				foreach (string s in Fields) {
 					asRet[origin++] = s;
 				}
 				return(asRet);
