@@ -17,9 +17,7 @@ namespace QuaveTec.DataWallet {
             foreach (string s in ss.FieldNames) {
                 lstHead.Add(s);
             }
-            if (lstHead.Count > 0) {
-                AddRow(lstHead, roptHead);
-            }
+            AddRow(lstHead, roptHead);
             foreach (SafeRow sr in ss.Rows) {
                 AddRow(new List<string>(sr.FieldStrings), null);
             }

@@ -61,9 +61,9 @@ namespace QuaveTec.DataWallet {
                         rngCell.Borders.LineStyle = XlLineStyle.xlContinuous;
                 }
             }
-            // Colour and bold are applied to the whole row at once; with an empty field list the
-            // last column is -1, which CellName does not guard.
-            if (ropt != null) {
+            // Colour and bold are applied to the whole row at once; an empty field list has no
+            // cells to apply them to.
+            if (ropt != null && lstFlds.Count > 0) {
                 string sFirstCell = CellName(iRow, 0);
                 string sLastCell = CellName(iRow, lstFlds.Count - 1);
                 Range rngRow = wks.get_Range(sFirstCell, sLastCell);
