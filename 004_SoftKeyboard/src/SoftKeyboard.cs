@@ -370,9 +370,9 @@ namespace SoftKeyboard
     {
       int iSubIndex = bShifted ? 1 : 0;
 
-      foreach (Control lbl in Controls)
+      foreach (Control ctl in Controls)
       {
-        Button butn = lbl as Button;
+        Button butn = ctl as Button;
         if (butn != null)
         {
           // Every Button in Controls must carry a KeyDef in Tag, or this cast throws.
