@@ -218,18 +218,18 @@ namespace ZenraTra.Forms
         public List<Barrier> GuardList(EGuard egd)
         {
             EGuard egdTotal = EGuard.None;
-            List<Barrier> bar = new List<Barrier>();
+            List<Barrier> lstBar = new List<Barrier>();
             foreach (KeyValuePair<EGuard, Barrier> kvp in Barriers)
             {
                 if ((kvp.Key & egd) == 0)
                     continue;
-                bar.Add(kvp.Value);
+                lstBar.Add(kvp.Value);
                 egdTotal |= kvp.Key;
             }
             if (egdTotal != egd)
                 throw new ApplicationException("BarrierManager: unknown barrier requested");
 
-            return bar;
+            return lstBar;
         }
 
         public class EntryPair : System.Tuple<EGuard, Barrier>

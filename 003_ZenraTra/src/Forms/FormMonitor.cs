@@ -192,7 +192,7 @@ namespace ZenraTra.Forms
             // A new monitor replaces the one passed in; callers read it from Monitor after an OK
             // result, and Cancel leaves the original in place.
             Monitor = new ProcessorMonitor(f, ts, iMinDelay, iMaxDelay);
-            Monitor.ThreshholdTolerance = (float)trackBarTolerance.Value;
+            Monitor.ThreshholdTolerance = trackBarTolerance.Value;
             // Example: slider 25 gives an adjustment of 0.25.
             Monitor.ThreshholdAdjustment = trackBarAdj.Value / 100.0f;
             this.DialogResult = DialogResult.OK;

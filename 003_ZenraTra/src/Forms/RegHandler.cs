@@ -497,12 +497,12 @@ namespace ZenraTra.Forms
 						//
 						// register the application's open command
 						//
-						string liCommand = ApplicationCommandKeyName();
+						string sKeyCommand = ApplicationCommandKeyName();
 						// With the default args this is "\"C:\App\a.exe\" \"%1\"". A null sArgs
 						// leaves nothing after the path.
 						string sCommand = string.Format("\"{0}\" {1}", sExePathFile, sArgs);
 
-						RegistryKey rkCommand = RegHandler.RegKeyCreateSafely(Registry.ClassesRoot, liCommand);
+						RegistryKey rkCommand = RegHandler.RegKeyCreateSafely(Registry.ClassesRoot, sKeyCommand);
 
 						rkCommand.SetValue(null, sCommand, RegistryValueKind.String);
 						rkCommand.Close();
@@ -534,17 +534,17 @@ namespace ZenraTra.Forms
 					//
 					// now remove the rest of this application from the registry
 					//
-					string liApp = ApplicationKeyName();
+					string sKeyApp = ApplicationKeyName();
 
 					//
 					// still something to remove?
 					//
-					RegistryKey rkApp = RegHandler.RegKeyOpenSafely(Registry.ClassesRoot, liApp, false);
+					RegistryKey rkApp = RegHandler.RegKeyOpenSafely(Registry.ClassesRoot, sKeyApp, false);
 
 					if (rkApp != null)
 					{
 						rkApp.Close();
-						Registry.ClassesRoot.DeleteSubKeyTree(liApp);
+						Registry.ClassesRoot.DeleteSubKeyTree(sKeyApp);
 					}
 
 					bRetVal = true;
@@ -598,9 +598,9 @@ namespace ZenraTra.Forms
 
 			public bool ApplicationRegistered()
 			{
-				string liApp = ApplicationCommandKeyName();
+				string sKeyCommand = ApplicationCommandKeyName();
 
-				RegistryKey rkApp = RegHandler.RegKeyOpenSafely(Registry.ClassesRoot, liApp, false);
+				RegistryKey rkApp = RegHandler.RegKeyOpenSafely(Registry.ClassesRoot, sKeyCommand, false);
 
 				bool bRegistered = rkApp != null;
 

@@ -106,8 +106,8 @@ namespace ZenraTra.Forms
             // A missing resource gives a null stream, which makes StreamReader throw.
             using (Stream str = GetResourceStream(sResName))
             {
-                using (StreamReader sw = new StreamReader(str))
-                    sRezXml = sw.ReadToEnd();
+                using (StreamReader sr = new StreamReader(str))
+                    sRezXml = sr.ReadToEnd();
             }
             return sRezXml;
         }
