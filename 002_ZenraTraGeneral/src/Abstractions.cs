@@ -43,7 +43,7 @@ namespace ZenraTra.General
         {
             // Limits are read during construction, so the limiter must already have its bounds set
             // up.
-            Limiter = (IRowColLimiter)bnd;
+            Limiter = bnd;
             GetLimits();
         }
 
@@ -110,7 +110,7 @@ namespace ZenraTra.General
         /// <returns>'true' if the limiters are the same, and if no rows / cols have been added or removed from the limiting object since this one was updated last</returns>
         public bool IsBoundTo(B bndTest)
         {
-            IRowColLimiter rcl = (IRowColLimiter)bndTest;
+            IRowColLimiter rcl = bndTest;
             // The limiter is compared by reference, so an equal but separate limiter object does
             // not count as bound.
             if (Limiter != rcl) return false;
@@ -348,7 +348,7 @@ namespace ZenraTra.General
                     // partway through the clone.
                     HTSub htsChild = (HTSub)ht;
                     HTSub htsChildClone = htsChild.Clone<HTSub>(bDeep);
-                    htsClone.Add((HTBase)htsChildClone);
+                    htsClone.Add(htsChildClone);
                 }
             }
             return htsClone;
@@ -366,10 +366,9 @@ namespace ZenraTra.General
             Children.Clear();
             foreach (S sChild in ienumChildren)
             {
-                HTBase ht = (HTBase)sChild;
                 // Add is virtual, so derived classes still see each new child go through their own
                 // Add.
-                Add(ht);
+                Add(sChild);
             }
         }
 
@@ -484,15 +483,14 @@ namespace ZenraTra.General
             where HTSub : HTBase
         {
             //first cycle through all the nodes (recursively for efficient treefication of all the referenced objects
-            foreach(HTSub child in lhts.Last((e)=>true).Children)
+            foreach(HTSub child in lhts.Last().Children)
             {
                 // Children are cast to HTSub as they are reached; a child of another type throws
                 // InvalidCastException.
-                HTSub htChild = (HTSub)child;
                 // Each child gets its own copy of the path, so lists already handed out are not
                 // changed by later steps.
                 List<HTSub> lhtsClone = new List<HTSub>(lhts);
-                lhtsClone.Add(htChild); // souped-up depth first recursion
+                lhtsClone.Add(child); // souped-up depth first recursion
                 foreach (List<HTSub> lht in enumerateParentallyHelper<HTSub>(lhtsClone))
                 {
                     yield return lht;
@@ -542,11 +540,11 @@ namespace ZenraTra.General
         }
 
         // required interface implementations
-        IEnumerator<HTBase> IEnumerable<HTBase>.GetEnumerator() { return (IEnumerator<HTBase>)this.Children.GetEnumerator(); }
+        IEnumerator<HTBase> IEnumerable<HTBase>.GetEnumerator() { return this.Children.GetEnumerator(); }
         /// <summary>
         /// Enumerating a node gives only its direct children, not the node itself.
         /// </summary>
-        IEnumerator IEnumerable.GetEnumerator() { return (IEnumerator)this.Children.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return this.Children.GetEnumerator(); }
         int IComparable<HTBase>.CompareTo(HTBase other) { return Compare(other); }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace ZenraTra.General
         foreach (float f in lstPerf) {
           fPerfAvg += f;
         }
-        fPctRetval = fPerfAvg / (float)lstPerf.Count;
+        fPctRetval = fPerfAvg / lstPerf.Count;
       } catch {
         // -1 signals that the counter could not be read.
         fPctRetval = -1;

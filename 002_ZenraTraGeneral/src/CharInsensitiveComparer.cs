@@ -26,7 +26,7 @@ namespace ZenraTra.General
     int IEqualityComparer<char>.GetHashCode(char obj)
     {
       // Hashing the upper-case form gives characters that Equals treats as equal the same hash.
-      return (int)char.ToUpper(obj);
+      return char.ToUpper(obj);
     }
     #endregion // End of IEqualityComparer<char> Members
   }

@@ -477,7 +477,6 @@ namespace ZenraTra.General
         { ; } // Not an error, but go on...
         else
         {
-          string sOptionSignal = sArg.Substring(0, 1);
           // IndexOfAny finds a signal anywhere, and only position 0 makes an option. "-w:5" gives
           // 0 and is an option; "file-1" gives 4 and is an argument.
           int iOptionSignalPlace = sArg.IndexOfAny(chOptionSignals);

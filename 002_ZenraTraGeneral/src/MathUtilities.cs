@@ -11,9 +11,9 @@ public static class MathUtilities
   {
     double rRetVal;
     double r = 1 / (rSD * Math.Sqrt(2.0 * Math.PI));
-    double rZ = (double)(rX - rMean) / (double)rSD;
+    double rZ = (rX - rMean) / rSD;
 
-    rZ = (double)(rZ * rZ) / (double)(-2);
+    rZ = (rZ * rZ) / -2.0;
     rZ = Math.Exp(rZ);
     rRetVal = r * rZ;
     return rRetVal;
