@@ -95,7 +95,7 @@ namespace QuaveTec.DataWallet {
             // Column 0 is "A", 25 is "Z", 26 is "AA".
             string c = "";
             for (int i = iCol + 1; i > 0; i = (i - 1) / 26)
-                c = (char)((int)'A' + (i - 1) % 26) + c;
+                c = (char)('A' + (i - 1) % 26) + c;
             string s = c + (iRow + 1).ToString();
             return s;
         }

@@ -288,9 +288,9 @@ namespace QuaveTec.DataWallet {
 			// main block of rows).
 			// We could go all the way to 65,565 rows, but let's assume less
 			// that 1000 data rows for a dataset.
-			int iHangUps = ((Excel._Worksheet) wks).Rows.Count;
-			int cRows = 0, c = 0, c2 = 10;
-			for (int iRow = 1; iRow <= iHangUps; iRow++)  {
+			int cSheetRows = ((Excel._Worksheet) wks).Rows.Count;
+			int cRows = 0, cEmptyRows = 0, cEmptyRowsMax = 10;
+			for (int iRow = 1; iRow <= cSheetRows; iRow++)  {
 				if (iRow == iRowHead)  {
 					// Drop the headings row.
 					continue;
@@ -312,7 +312,7 @@ namespace QuaveTec.DataWallet {
 				if (bEmptyRow)  {
 					// This breaks on the eleventh consecutive empty row. A non-empty row resets
 					// the count.
-					if (++c > c2)  {
+					if (++cEmptyRows > cEmptyRowsMax)  {
 						// At least ten empty rows where found.  Assume this is the
 						// end of the worksheet data.
 						break;
@@ -321,7 +321,7 @@ namespace QuaveTec.DataWallet {
 				}
 				// We've found a non-empty row, so add it to the display.  Also, reset the
 				// counter of empty rows.
-				c = 0;
+				cEmptyRows = 0;
 				// The prompt appears once, at the 1000th kept row. Declining throws, and
 				// TryLoadWorksheet reports the failure.
 				if (++cRows == 1000)  {

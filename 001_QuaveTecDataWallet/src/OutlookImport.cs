@@ -31,7 +31,7 @@ public class OutlookImport : IDisposable
          {
          try
             {
-            NameSpace ns = (NameSpace)appOtlk.GetNamespace("mapi");
+            NameSpace ns = appOtlk.GetNamespace("mapi");
             if (bLogOnOff)
                ns.Logon("Outlook", Type.Missing, false, true);
             mpfld = ns.GetDefaultFolder(OlDefaultFolders.olFolderContacts);
@@ -178,7 +178,7 @@ public class OutlookImport : IDisposable
          // Outlook session the user already had open running.
          if (bLogOnOff)
             {
-            NameSpace ns = (NameSpace)appOtlk.GetNamespace("mapi");
+            NameSpace ns = appOtlk.GetNamespace("mapi");
             if (ns != null)
                ns.Logoff();
             appOtlk.Quit();

@@ -126,7 +126,7 @@ namespace QuaveTec.DataWallet
 			sfile3.Save(sfn3);
 
 			// test clone file with encryption changes
-			SafeFile sfile4 = (SafeFile)sfile.CloneFile();
+			SafeFile sfile4 = sfile.CloneFile();
 			sfile.EncryptionType = Encryptor.EType.BlackBox;
 			sfile4.Save(sfn4);
 
