@@ -288,10 +288,10 @@ namespace QuaveTec.DataWallet
 		{
 			StringReader sr = new StringReader(sXml);
 
-			XmlTextReader xmltw = new XmlTextReader(sr);
+			XmlTextReader xmltr = new XmlTextReader(sr);
 			XmlSerializer xs = new XmlSerializer(typeof(SafeFile));
-			Object o = xs.Deserialize(xmltw);
-			xmltw.Close();
+			Object o = xs.Deserialize(xmltr);
+			xmltr.Close();
 			sr.Close();
 			SafeFile sfl = (SafeFile) o;
 			sfl.Repair();
